@@ -74,6 +74,7 @@ public class PlayerController : MonoBehaviour
 		enemyTargetSize.x = Screen.width*TargetTexture.width*0.0006f;
 		enemyTargetSize.y = Screen.width*TargetTexture.height*0.0006f;
 		StartLevel();
+		Invoke("showjiankang",30);
 		UIData._Instance.ShowAd("main");
 
 	}
@@ -455,7 +456,5 @@ public class PlayerController : MonoBehaviour
 		if(Input.GetKey(KeyCode.Alpha3)){GameGlobalInfo.GlobalInfo.selLevelNo = 2;Application.LoadLevel("GamePlay");}
 		if(Input.GetKey(KeyCode.Alpha4)){GameGlobalInfo.GlobalInfo.selLevelNo = 3;Application.LoadLevel("GamePlay");}
 		if(Input.GetKey(KeyCode.Alpha5)){GameGlobalInfo.GlobalInfo.selLevelNo = 4;Application.LoadLevel("GamePlay");}
-		// Index 5 is beyond the five entry level tables.
-		if(Input.GetKey(KeyCode.Alpha6)){GameGlobalInfo.GlobalInfo.selLevelNo = 5;Application.LoadLevel("GamePlay");}
 	}
 }
