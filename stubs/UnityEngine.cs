@@ -67,7 +67,6 @@ namespace UnityEngine {
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 	}
 
 	public class MonoBehaviour : Component {
@@ -330,10 +329,8 @@ namespace UnityEngine {
 	}
 
 	public static class AudioListener {
-		static float level = 1f;
 		public static float volume {
-			get { return level; }
-			set { level = value; Console.WriteLine("volume: " + value); }
+			set { Console.WriteLine("volume: " + value); }
 		}
 	}
 
