@@ -158,10 +158,9 @@ public class KillScript : MonoBehaviour {
 	//  显示击杀积分
 	//======================================================================
 	void ShowKillScore(string deadTag){	
-		// Counters are capped at the quota, so extra kills of a met kind change nothing; only the
-		// swimmer branch still rewrites its label and can re-show the task panel at the cap.
+		// Counters are capped at the quota, so extra kills of a met kind change nothing.
 		if(deadTag == "SwimMan" || deadTag == "SwimWoman"){
-			if(deadSwimmans < GameGlobalInfo.GlobalInfo.swimmanKills[GameGlobalInfo.GlobalInfo.selLevelNo]) 
+			if(deadSwimmans < GameGlobalInfo.GlobalInfo.swimmanKills[GameGlobalInfo.GlobalInfo.selLevelNo]){
 				deadSwimmans += 1;
 			
 			// Label reads "quota / current", e.g. "3 / 1" on level 0 after one swimmer.
@@ -173,6 +172,7 @@ public class KillScript : MonoBehaviour {
 				print("任务完成");
 				UIData._Instance.ShowAd("main");
 				renwupanel.SetActive(true);
+			}
 			}
 		}else if(deadTag == "BoatMan" || deadTag == "BoatWoman"){
 			if(deadBoatmans < GameGlobalInfo.GlobalInfo.boatmanKills[GameGlobalInfo.GlobalInfo.selLevelNo]){

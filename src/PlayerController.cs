@@ -253,7 +253,7 @@ public class PlayerController : MonoBehaviour
 					
 					// Camera facing check skips targets behind the camera, whose screen projection
 					// would be mirrored.
-					if(direction > -0.5f) { 
+					if(direction > 0) { 
 						screenPos = Camera.main.camera.WorldToScreenPoint(objs[i].transform.position);
 						// GUI y runs top-down while WorldToScreenPoint runs bottom-up, hence
 						// Screen.height minus y; the marker's bottom edge sits at the target.

@@ -125,6 +125,9 @@ public class GameTests {
 		output = Play("tap close", "show");
 		Assert.Contains("banner hidden", output);
 		Assert.DoesNotContain("renwupanel", output);
+		output = Play("enter SwimMan", "show");
+		Assert.DoesNotContain("ad: main", output);
+		Assert.DoesNotContain("renwupanel", output);
 	}
 
 	[Fact]
