@@ -396,8 +396,8 @@ public class PlayerController : MonoBehaviour
 		Time.timeScale = 0.0f;
 		myTouchController.gameObject.SetActive(false);
 		uiControlls.SetActive(false);
-		// runSeconds doubles as the fade amount: 70% toward black.
-		fadePlane.renderer.material.color = Color.Lerp(Color.clear,Color.black,runSeconds);	
+		// Tints the fade plane 70% of the way from clear to black.
+		fadePlane.renderer.material.color = Color.Lerp(Color.clear,Color.black,0.7f);	
 		gameAudioSource.Stop();
 	}	
 	
