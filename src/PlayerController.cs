@@ -204,10 +204,10 @@ public class PlayerController : MonoBehaviour
 		
 		Vector3 fromPosition = transform.position;  
 		Vector3 direction = transform.TransformDirection(1,0,0);
-  		RaycastHit hit_0;
+  		RaycastHit hit;
   		// A "Block_R" collider within 2 units to the right pushes the whale backward instead of
   		// turning it.
-  		if(Physics.Raycast (fromPosition, direction,out hit_0, 2) && hit_0.collider.tag == "Block_R") {
+  		if(Physics.Raycast (fromPosition, direction,out hit, 2) && hit.collider.tag == "Block_R") {
 			transform.Translate (-Vector3.forward * 3 * Time.deltaTime);
   		}
  		else {
