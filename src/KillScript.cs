@@ -42,7 +42,7 @@ public class KillScript : MonoBehaviour {
 	//  游戏驱动
 	//======================================================================
 	void Start () {
-		print("当前名字=================="+gameObject.transform.gameObject.name);
+		print("当前名字=================="+gameObject.name);
 	}
 	
 	void Update () {
