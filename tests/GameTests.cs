@@ -6,7 +6,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The jobs of DESIGN.md, played through the host's scene and commands.
+// What the player can do, played through the host's scene and commands.
 public class GameTests {
 	// Starts the game on that level with that saved progress and runs its first frames.
 	static string Begin(int level, int maxLevel = 0, int width = 800, int height = 480) {
